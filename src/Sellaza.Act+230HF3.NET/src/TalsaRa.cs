@@ -11,20 +11,16 @@ namespace TalsaRa {
 	internal partial class Module1
 	{
 		[SuppressUnmanagedCodeSecurity]
-		[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-		internal unsafe static extern void* NewArray(uint p0);
-
-		[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-		[SuppressUnmanagedCodeSecurity]
-		internal unsafe static extern void DeleteArray(void* p0);
+		internal unsafe static void* NewArray(uint p0) => (void*)Marshal.AllocHGlobal((int)p0);
 
 		[SuppressUnmanagedCodeSecurity]
-		[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-		internal unsafe static extern void* @new(uint p0);
+		internal unsafe static void DeleteArray(void* p0) => Marshal.FreeHGlobal((IntPtr)p0);
 
-		[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 		[SuppressUnmanagedCodeSecurity]
-		internal unsafe static extern void delete(void* p0);
+		internal unsafe static void* @new(uint p0) => (void*)Marshal.AllocHGlobal((int)p0);
+
+		[SuppressUnmanagedCodeSecurity]
+		internal unsafe static void delete(void* p0) => Marshal.FreeHGlobal((IntPtr)p0);
 
 		internal unsafe static int DllMain(void* __unnamed000, uint ul_reason_for_call, void* __unnamed002)
 		{
@@ -971,7 +967,7 @@ namespace TalsaRa {
 			*(short*)((nint)szDest + num2 * 2) = 0;
 		}
 
-		internal unsafe static void SellazaErrorLogWrite(string csLogLine, Exception? e)
+		internal unsafe static void SellazaErrorLogWrite(string csLogLine, Exception? e = null)
 		{
 			if (g_tcLastError != null)
 			{

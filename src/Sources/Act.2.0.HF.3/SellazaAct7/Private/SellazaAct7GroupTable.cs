@@ -34,6 +34,26 @@ internal partial class SellazaAct7GroupTable : SellazaAct7Table {
 		m_pGroup = null;
 	}
 
+	protected override ListManager GetList() {
+		return m_pGroups;
+	}
+
+	protected override void SetRecord(int iPos, MutableEntity pRecord) {
+		base.SetRecord(iPos, pRecord);
+		m_pGroup = pRecord as Act.Framework.Groups.Group;
+	}
+
+	// CONTACTS and OPPORTUNITIES list the IDs of the group's members, newest edit first.
+	public override string GetFieldAsString(string sFieldName) {
+		if (sFieldName.ToUpper().Equals("CONTACTS")) {
+			return GetGroupContacts();
+		}
+		else if (sFieldName.ToUpper().Equals("OPPORTUNITIES")) {
+			return GetGroupOpportunities();
+		}
+		return base.GetFieldAsString(sFieldName);
+	}
+
 	public override bool Sort(string sTypes, string sField, bool bAscending) {
 		return Sort(sField, bAscending);
 	}

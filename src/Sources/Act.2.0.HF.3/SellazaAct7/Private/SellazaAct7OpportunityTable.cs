@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Net.Mail;
 
@@ -12,6 +13,7 @@ using Act.Framework.ComponentModel;
 using Act.Framework.Contacts;
 using Act.Framework.Activities;
 using Act.Framework.Groups;
+using Act.Framework.MutableEntities;
 using Act.Framework.Opportunities;
 using Act.Framework.Notes;
 using Act.Framework.Preferences;
@@ -63,6 +65,125 @@ internal partial class SellazaAct7OpportunityTable : SellazaAct7Table {
 		m_bFilterCleared = false;
 		m_psSyncManagerId = null;
 		m_pProducts = null;
+	}
+
+	// While the SUBRECORD flag is set, the table walks the products of the current opportunity.
+	protected override ListManager GetList() {
+		return m_bSubRecord ? m_pProducts : m_pOpportunities;
+	}
+
+	protected override MutableEntity GetRecord() {
+		return m_bSubRecord ? (MutableEntity)m_pOpportunityProduct : m_pOpportunity;
+	}
+
+	protected override void SetRecord(int iPos, MutableEntity pRecord) {
+		if (m_bSubRecord) {
+			m_iOnSubRecord = iPos;
+			m_pOpportunityProduct = pRecord as OpportunityProduct;
+		}
+		else {
+			base.SetRecord(iPos, pRecord);
+			m_pOpportunity = pRecord as Opportunity;
+		}
+	}
+
+	// With SYNCMANAGERID= set, only that manager's opportunities are sorted.
+	protected override bool IsOfTable(MutableEntity pRecord) {
+		m_pOpportunity = pRecord as Opportunity;
+		return m_psSyncManagerId == null || GetManager().Equals(m_psSyncManagerId, StringComparison.InvariantCultureIgnoreCase);
+	}
+
+	// A product added belongs to the current opportunity.
+	protected override void InitRecord(MutableEntity pRecord) {
+		m_sProcessName = null;
+		m_sStageName = null;
+		if (m_bSubRecord) {
+			pRecord.LinkTo(m_pOpportunity);
+		}
+	}
+
+	public override bool Sort(string sField, bool bAscending) {
+		if (m_bSubRecord) {
+			return SortProducts();
+		}
+		return base.Sort(sField, bAscending);
+	}
+
+	public override bool MoveFirst() {
+		if (m_bSubRecord) {
+			SortProducts();
+		}
+		return base.MoveFirst();
+	}
+
+	public override string GetFieldAsString(string sFieldName) {
+		string sName = sFieldName.ToUpper();
+
+		if (m_bSubRecord) {
+			return InternalGetFieldAsString(GetProductFieldDescriptor(sFieldName), m_pOpportunityProduct, sFieldName);
+		}
+		else if (sName.Equals("MANAGERID")) {
+			return GetManager();
+		}
+		else if (sName.Equals("GROUPS")) {
+			return GetOpportunityVisibleGroups();
+		}
+		else if (sName.Equals("INVISIBLEGROUPS")) {
+			return GetOpportunityInvisibleGroups();
+		}
+		else if (sName.Equals("COMPANIES")) {
+			return GetOpportunityVisibleCompanies();
+		}
+		return base.GetFieldAsString(sFieldName);
+	}
+
+	// The process and stage names are applied on save, through GetStage; CONTACTID links the contacts whose IDs are given.
+	public override bool SetField(string sFieldName, string sValue) {
+		string sName = sFieldName.ToUpper();
+
+		if (m_bSubRecord) {
+			return SetProductField(sFieldName, sValue);
+		}
+		else if (sName.Equals("PROCESSNAME")) {
+			m_sProcessName = sValue;
+			return true;
+		}
+		else if (sName.Equals("STAGE")) {
+			m_sStageName = sValue;
+			return true;
+		}
+		else if (sName.Equals("CONTACTID")) {
+			return SetContactId(sValue);
+		}
+		return base.SetField(sFieldName, sValue);
+	}
+
+	public override bool SaveRecord(bool bSaveRecord) {
+		Stage pStage;
+
+		if (bSaveRecord && !m_bSubRecord && m_pOpportunity != null && m_sStageName != null) {
+			pStage = GetStage(m_sProcessName, m_sStageName);
+			if (pStage != null) {
+				m_pOpportunity.Stage = pStage;
+			}
+		}
+		return base.SaveRecord(bSaveRecord);
+	}
+
+	protected DBFieldDescriptor GetProductFieldDescriptor(string sFieldName) {
+		return m_pProducts.Manager.GetFieldDescriptor(sFieldName);
+	}
+
+	public virtual DateTime GetProductFieldAsDate(string sFieldName) {
+		return InternalGetFieldAsDate(GetProductFieldDescriptor(sFieldName), m_pOpportunityProduct);
+	}
+
+	public virtual bool GetProductFieldAsBool(string sFieldName) {
+		return InternalGetFieldAsBool(GetProductFieldDescriptor(sFieldName), m_pOpportunityProduct);
+	}
+
+	public virtual bool SetProductField(string sFieldName, object pValue) {
+		return InternalSetField(GetProductFieldDescriptor(sFieldName), m_pOpportunityProduct, pValue);
 	}
 
 	public override bool Sort(string sTypes, string sField, bool bAscending) {
@@ -301,6 +422,9 @@ internal partial class SellazaAct7OpportunityTable : SellazaAct7Table {
 			}
 			pContacts = new SellazaAct7Lists.ListManager(m_pActFW, 'C');
 			pContacts.RetrieveListByID(paTargetIds);
+			for (iId = 0; iId < pContacts.Count; iId++) {
+				m_pOpportunity.LinkTo((MutableEntity)pContacts.GetItem(iId));
+			}
 			bRC = true;
 		}
 		catch (Exception exc) {
@@ -395,7 +519,7 @@ internal partial class SellazaAct7OpportunityTable : SellazaAct7Table {
 	}
 
 	// OpportunityTable::GetFieldDescriptor()
-	protected DBFieldDescriptor GetFieldDescriptor(string sFieldName) {
+	protected override DBFieldDescriptor GetFieldDescriptor(string sFieldName) {
 		DBFieldDescriptor ptDescriptor;
 
 		if (sFieldName.Equals("STATUS")) {
