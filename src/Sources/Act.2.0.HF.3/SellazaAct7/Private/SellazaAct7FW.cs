@@ -273,6 +273,7 @@ internal partial class SellazaAct7FW {
 	// Lists the records of cType that belong to the record sId of cParentType; a record added after it is saved under that one.
 	public bool Sort(sbyte cType, sbyte cParentType, string sId, string sField, bool bAscending) {
 		return CallTable(cType, "SortByParent", false, pTable => {
+			pTable.m_pParent = null;
 			ListManager pParents = new ListManager(m_pActFW, (char)Module1.ToHelperDllType(cParentType));
 			pParents.RetrieveListByID(new Guid[] { new Guid(sId) });
 			pTable.m_pParent = pParents.Count > 0 ? (MutableEntity)pParents.GetItem(0) : null;

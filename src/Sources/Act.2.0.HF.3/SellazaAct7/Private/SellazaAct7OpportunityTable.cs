@@ -89,8 +89,13 @@ internal partial class SellazaAct7OpportunityTable : SellazaAct7Table {
 
 	// With SYNCMANAGERID= set, only that manager's opportunities are sorted.
 	protected override bool IsOfTable(MutableEntity pRecord) {
+		Opportunity pCurrent = m_pOpportunity;
+		bool bRC;
+
 		m_pOpportunity = pRecord as Opportunity;
-		return m_psSyncManagerId == null || GetManager().Equals(m_psSyncManagerId, StringComparison.InvariantCultureIgnoreCase);
+		bRC = m_bSubRecord || m_psSyncManagerId == null || GetManager().Equals(m_psSyncManagerId, StringComparison.InvariantCultureIgnoreCase);
+		m_pOpportunity = pCurrent;
+		return bRC;
 	}
 
 	// A product added belongs to the current opportunity.

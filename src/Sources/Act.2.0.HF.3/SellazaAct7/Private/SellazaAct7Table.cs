@@ -134,7 +134,7 @@ namespace SellazaAct7 {
 
 		protected MutableEntity FindRecord(string sId) {
 			MutableEntity[] pFound = GetList().Manager.GetEntitiesByID(null, new Guid[] { new Guid(sId) });
-			return pFound.Length > 0 ? pFound[0] : null;
+			return pFound.Length > 0 && IsOfTable(pFound[0]) ? pFound[0] : null;
 		}
 
 		// FIELDS
