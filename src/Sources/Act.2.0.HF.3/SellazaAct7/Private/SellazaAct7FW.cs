@@ -386,9 +386,11 @@ internal partial class SellazaAct7FW {
 	protected ArrayList FindGroups(string sIds) {
 		ListManager pGroups = new ListManager(m_pActFW, 'G');
 		ArrayList pFound = new ArrayList();
-		pGroups.RetrieveListByID(Array.ConvertAll(sIds.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries), sId => new Guid(sId)));
-		for (int iGroup = 0; iGroup < pGroups.Count; iGroup++) {
-			pFound.Add(pGroups.GetItem(iGroup));
+		foreach (string sId in sIds.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries)) {
+			pGroups.RetrieveListByID(new Guid[] { new Guid(sId) });
+			if (pGroups.Count > 0) {
+				pFound.Add(pGroups.GetItem(0));
+			}
 		}
 		return pFound;
 	}

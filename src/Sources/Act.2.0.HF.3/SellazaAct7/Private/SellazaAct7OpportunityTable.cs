@@ -99,6 +99,13 @@ internal partial class SellazaAct7OpportunityTable : SellazaAct7Table {
 	}
 
 	// A product added belongs to the current opportunity.
+	public override bool AddRecord() {
+		if (m_bSubRecord && m_pOpportunity == null) {
+			return false;
+		}
+		return base.AddRecord();
+	}
+
 	protected override void InitRecord(MutableEntity pRecord) {
 		m_sProcessName = null;
 		m_sStageName = null;
@@ -349,6 +356,9 @@ internal partial class SellazaAct7OpportunityTable : SellazaAct7Table {
 		if (sFlag.Equals("SUBRECORD")) {
 			m_bSubRecord = bValue;
 			m_iOnSubRecord = 0;
+			if (m_bSubRecord) {
+				SortProducts();
+			}
 		}
 		else if (sFlag.Equals("FILTER_CLEARED")) {
 			m_bFilterCleared = bValue;
