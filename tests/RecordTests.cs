@@ -52,8 +52,11 @@ public unsafe class RecordTests : ActSession {
 		Assert.True(Connect());
 		Add('N', "NoteText", @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Hello\par World}");
 		Assert.Equal("Hello\r\nWorld", Field('N', "NoteText"));
-		Add('H', "NOTETEXT", "<p>Fish &amp; chips</p>");
+		Add('H', "NOTETEXT", "<p>Fish\n &amp; chips</p>");
+		Assert.Equal("Fish\n & chips", Field('H', "NOTETEXT"));
+		Assert.True(Flag('X', "USESTRIPHTML2", true));
 		Assert.Equal("Fish & chips", Field('H', "NOTETEXT"));
+		Assert.True(Flag('X', "USESTRIPHTML2", false));
 	}
 
 	[Fact]
