@@ -84,10 +84,6 @@ namespace Act.Framework {
 			m_bLoggedOn = true;
 		}
 
-		public void LogOff() {
-			m_bLoggedOn = false;
-		}
-
 		internal T Check<T>(T pValue) {
 			if (!m_bLoggedOn) {
 				throw new NotLoggedOnException("Not logged on to an ACT! database");

@@ -83,7 +83,6 @@ namespace Act.Framework.Opportunities {
 
 	public class Opportunity : MutableEntity {
 		public OpportunityStatus Status {
-			get { return (OpportunityStatus)Convert.ToInt32(GetValue("STATUS") ?? 0); }
 			set { SetValue("STATUS", value); }
 		}
 
@@ -91,7 +90,6 @@ namespace Act.Framework.Opportunities {
 
 		// Setting the stage also sets the process it belongs to.
 		public Stage Stage {
-			get { return GetValue("STAGE") as Stage; }
 			set { SetValue("STAGE", value); SetValue("PROCESSNAME", value.Process.Name); }
 		}
 
