@@ -42,68 +42,39 @@ internal partial class SellazaAct7FW {
 		return (bRC);
 	}
 
+	// Runs a call on the reader of a table query; an unknown handle or an exception answers false.
+	protected bool CallReader(int iHandle, string sMethod, Action<SqlDataReader> pCall) {
+		SqlDataReader pReader;
+		return m_dictionarySqlTableReaders.TryGetValue(iHandle, out pReader) && Call(sMethod + "(" + iHandle + ")", false, () => { pCall(pReader); return true; });
+	}
+
 	// HANDLE NEXTTABLERECORD
 	public bool NextTableRecord(int iHandle) {
 		bool bRC = false;
-		SqlDataReader pReader;
-		try {
-			if (m_dictionarySqlTableReaders.TryGetValue(iHandle, out pReader) == true) { bRC = pReader.Read(); }
-		}
-		catch (Exception exc) {
-			Module1.SellazaErrorLogWrite("Exception: SellazaAct7Framework::NextTableRecord(int)");
-			Module1.SellazaErrorLogWrite(exc.ToString(), exc);
-		}
-		return (bRC);
+		return CallReader(iHandle, "NextTableRecord", pReader => bRC = pReader.Read()) && bRC;
 	}
 
 	// HANDLE GETTABLERECORDFIELDCOUNT
 	public bool GetTableRecordFieldCount(int iHandle, ref int iCount) {
-		bool bRC = false;
-		SqlDataReader pReader;
-		try {
-			if (m_dictionarySqlTableReaders.TryGetValue(iHandle, out pReader) == true) {
-				iCount = pReader.FieldCount;
-				bRC = true;
-			}
-		}
-		catch (Exception exc) {
-			Module1.SellazaErrorLogWrite("Exception: SellazaAct7Framework::GetTableRecordFieldCount(int, int)");
-			Module1.SellazaErrorLogWrite(exc.ToString(), exc);
-		}
-		return (bRC);
+		int iRC = 0;
+		bool bRC = CallReader(iHandle, "GetTableRecordFieldCount", pReader => iRC = pReader.FieldCount);
+		if (bRC) { iCount = iRC; }
+		return bRC;
 	}
 
 	// HANDLE GETTABLERECORDFIELDNAME
 	public bool GetTableRecordFieldName(int iHandle, int iColumn, ref string sName) {
-		bool bRC = false;
-		SqlDataReader pReader;
-		try {
-			if (m_dictionarySqlTableReaders.TryGetValue(iHandle, out pReader) == true) {
-				sName = pReader.GetName(iColumn);
-				bRC = true;
-			}
-		}
-		catch (Exception exc) {
-			Module1.SellazaErrorLogWrite("Exception: SellazaAct7Framework::GetTableRecordFieldName(int, int, String)");
-			Module1.SellazaErrorLogWrite(exc.ToString(), exc);
-		}
-		return (bRC);
+		string sRC = null;
+		bool bRC = CallReader(iHandle, "GetTableRecordFieldName", pReader => sRC = pReader.GetName(iColumn));
+		if (bRC) { sName = sRC; }
+		return bRC;
 	}
 
 	// HANDLE GETTABLERECORDVALUE: the value as a string, null for DBNull
 	public bool GetTableRecordValue(int iHandle, int iColumn, ref string sValue) {
-		bool bRC = false;
-		SqlDataReader pReader;
-		try {
-			if (m_dictionarySqlTableReaders.TryGetValue(iHandle, out pReader) == true) {
-				sValue = pReader.IsDBNull(iColumn) ? null : Convert.ToString(pReader.GetValue(iColumn));
-				bRC = true;
-			}
-		}
-		catch (Exception exc) {
-			Module1.SellazaErrorLogWrite("Exception: SellazaAct7Framework::GetTableRecordValue(int, int, String)");
-			Module1.SellazaErrorLogWrite(exc.ToString(), exc);
-		}
-		return (bRC);
+		string sRC = null;
+		bool bRC = CallReader(iHandle, "GetTableRecordValue", pReader => sRC = pReader.IsDBNull(iColumn) ? null : Convert.ToString(pReader.GetValue(iColumn)));
+		if (bRC) { sValue = sRC; }
+		return bRC;
 	}
 }
