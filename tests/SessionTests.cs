@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using TalsaRa;
 using Xunit;
@@ -44,5 +45,6 @@ public unsafe class SessionTests : ActSession {
 		Assert.Contains("[ERROR] Exception: SellazaAct7Framework::Connect", sErrText);
 		Assert.Contains("Invalid user name or password", sErrText);
 		Assert.DoesNotContain("later line", sErrText);
+		Assert.EndsWith(LastError(out _) + Environment.NewLine, sErrText);
 	}
 }

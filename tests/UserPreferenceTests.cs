@@ -14,6 +14,11 @@ public unsafe class UserPreferenceTests : ActSession {
 		Guid.Parse(UserId("Allison Mikola"));
 		Assert.NotEqual(UserId("Chris Huffman"), UserId("Allison Mikola"));
 		Assert.Equal("", UserId("Nobody"));
+		char* szShort = stackalloc char[6];
+		szShort[5] = '#';
+		Assert.True(Module1.GetUserList(szShort, 5));
+		Assert.Equal("Chri", new string(szShort));
+		Assert.Equal('#', szShort[5]);
 	}
 
 	[Fact]

@@ -72,7 +72,7 @@ namespace TalsaRa {
 		{
 			pSource = pSource ?? "";
 			char* szDest = (char*)NewArray((uint)((pSource.Length + 1) * 2));
-			SystemString_To_TCharArray(pSource, szDest, pSource.Length);
+			SystemString_To_TCharArray(pSource, szDest, pSource.Length + 1);
 			return szDest;
 		}
 

@@ -946,19 +946,19 @@ namespace TalsaRa {
 			{
 				*(short*)szDest = 0;
 			}
-			if (pSource == null || szDest == null)
+			if (pSource == null || szDest == null || iDestLength <= 0)
 			{
 				return;
 			}
 			int num = pSource.Length;
 			int num2 = 0;
-			if (num2 < iDestLength)
+			if (num2 < iDestLength - 1)
 			{
 				while (num2 < num)
 				{
 					*(char*)((nint)szDest + num2 * 2) = pSource[num2];
 					num2++;
-					if (num2 >= iDestLength)
+					if (num2 >= iDestLength - 1)
 					{
 						break;
 					}
