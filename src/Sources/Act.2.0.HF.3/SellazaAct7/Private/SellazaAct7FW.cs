@@ -95,7 +95,8 @@ internal partial class SellazaAct7FW {
 		double fRC = 0;
         SellazaAct7Table pTable;
 		try {
-			Debug.Assert(((pTable = GetTable(cType)) != null));
+			pTable = GetTable(cType);
+			Debug.Assert(pTable != null);
 			if (pTable != null) { fRC = pTable.GetFieldAsDouble(sName); }
 		}
 		catch (Exception exc) {
@@ -112,7 +113,8 @@ internal partial class SellazaAct7FW {
         SellazaAct7Table pTable;
 
 		try {
-			Debug.Assert(((pTable = GetTable(cType)) != null));
+			pTable = GetTable(cType);
+			Debug.Assert(pTable != null);
 			if (pTable != null) {
 				pabRC = pTable.GetFieldAsBinary(sName);
 			}
