@@ -174,6 +174,7 @@ internal partial class SellazaAct7FW {
 	public bool FreeTableQuery(int iHandle) {
 		bool bRC = false;
 		if (m_dictionarySqlTableReaders.ContainsKey(iHandle) == true) {
+			m_dictionarySqlTableReaders[iHandle].Close();
 			m_dictionarySqlTableReaders.Remove(iHandle);
 			bRC = true;
 		}
