@@ -49,7 +49,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).Connect(new string(szDatabase), new string(szUserName), new string(szPassword));
+				result = AccessPtrSellazaAct7FW(objPtr).Connect(new string(szDatabase), new string(szUserName), new string(szPassword));
 			}
 			return result;
 		}

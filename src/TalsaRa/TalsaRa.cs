@@ -42,7 +42,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).Sort(cType, new string(szField), bAscending);
+				result = AccessPtrSellazaAct7FW(objPtr).Sort(cType, new string(szField), bAscending);
 			}
 			return result;
 		}
@@ -54,7 +54,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).Sort(cType, new string(szTypes), new string(szField), bAscending);
+				result = AccessPtrSellazaAct7FW(objPtr).Sort(cType, new string(szTypes), new string(szField), bAscending);
 			}
 			return result;
 		}
@@ -66,7 +66,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).Sort(cType, cParentType, new string(szData), new string(szField), bAscending);
+				result = AccessPtrSellazaAct7FW(objPtr).Sort(cType, cParentType, new string(szData), new string(szField), bAscending);
 			}
 			return result;
 		}
@@ -78,7 +78,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).IsOpen();
+				result = AccessPtrSellazaAct7FW(objPtr).IsOpen();
 			}
 			return result;
 		}
@@ -90,7 +90,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).MoveFirst(cType);
+				result = AccessPtrSellazaAct7FW(objPtr).MoveFirst(cType);
 			}
 			return result;
 		}
@@ -102,7 +102,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).MoveNext(cType);
+				result = AccessPtrSellazaAct7FW(objPtr).MoveNext(cType);
 			}
 			return result;
 		}
@@ -114,7 +114,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).MoveToRecord(cType, new string(szId));
+				result = AccessPtrSellazaAct7FW(objPtr).MoveToRecord(cType, new string(szId));
 			}
 			return result;
 		}
@@ -126,7 +126,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).MoveToPos(cType, iPos);
+				result = AccessPtrSellazaAct7FW(objPtr).MoveToPos(cType, iPos);
 			}
 			return result;
 		}
@@ -142,7 +142,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				string sData = AccessViewAndModel(objPtr).GetFieldAsString(cType, new string(szName));
+				string sData = AccessPtrSellazaAct7FW(objPtr).GetFieldAsString(cType, new string(szName));
 				if (sData != null)
 				{
 					SystemString_To_TCharArray(sData, szRes, iResLen);
@@ -159,7 +159,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				*dRes = AccessViewAndModel(objPtr).GetFieldAsDate(cType, new string(szName)).ToOADate();
+				*dRes = AccessPtrSellazaAct7FW(objPtr).GetFieldAsDate(cType, new string(szName)).ToOADate();
 				result = true;
 			}
 			return result;
@@ -172,7 +172,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				*iRes = AccessViewAndModel(objPtr).GetFieldAsInt(cType, new string(szName));
+				*iRes = AccessPtrSellazaAct7FW(objPtr).GetFieldAsInt(cType, new string(szName));
 				result = true;
 			}
 			return result;
@@ -185,7 +185,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				*(bool*)bRes = AccessViewAndModel(objPtr).GetFieldAsBool(cType, new string(szName));
+				*(bool*)bRes = AccessPtrSellazaAct7FW(objPtr).GetFieldAsBool(cType, new string(szName));
 				result = true;
 			}
 			return result;
@@ -198,7 +198,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				*dRes = AccessViewAndModel(objPtr).GetFieldAsDouble(cType, new string(szName));
+				*dRes = AccessPtrSellazaAct7FW(objPtr).GetFieldAsDouble(cType, new string(szName));
 				result = true;
 			}
 			return result;
@@ -211,7 +211,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				SellazaAct7FW sellazaAct7FW = AccessViewAndModel(objPtr);
+				SellazaAct7FW sellazaAct7FW = AccessPtrSellazaAct7FW(objPtr);
 				if (cbRes != null && piSize != null && *piSize > 0)
 				{
 					*(sbyte*)cbRes = 0;
@@ -243,7 +243,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).AddRecord(cType);
+				result = AccessPtrSellazaAct7FW(objPtr).AddRecord(cType);
 			}
 			return result;
 		}
@@ -255,7 +255,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).EditRecord(cType);
+				result = AccessPtrSellazaAct7FW(objPtr).EditRecord(cType);
 			}
 			return result;
 		}
@@ -268,7 +268,7 @@ namespace TalsaRa {
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
 				string value = g_bUseUTF8 ? new string(szValue) : new string(szValue);
-				result = AccessViewAndModel(objPtr).SetField(cType, new string(szFieldName), value);
+				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), value);
 			}
 			return result;
 		}
@@ -282,7 +282,7 @@ namespace TalsaRa {
 			{
 				DateTime value = default(DateTime);
 				value = DateTime.FromOADate(dValue);
-				result = AccessViewAndModel(objPtr).SetField(cType, new string(szFieldName), value);
+				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), value);
 			}
 			return result;
 		}
@@ -294,7 +294,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetField(cType, new string(szFieldName), iValue);
+				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), iValue);
 			}
 			return result;
 		}
@@ -306,7 +306,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetField(cType, new string(szFieldName), bValue);
+				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), bValue);
 			}
 			return result;
 		}
@@ -318,7 +318,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetField(cType, new string(szFieldName), dValue);
+				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), dValue);
 			}
 			return result;
 		}
@@ -335,7 +335,7 @@ namespace TalsaRa {
 				{
 					array[i] = *(byte*)((nint)pBinary + i);
 				}
-				result = AccessViewAndModel(objPtr).SetField(cType, new string(szFieldName), array);
+				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), array);
 			}
 			return result;
 		}
@@ -347,7 +347,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SaveRecord(cType, bSaveRecord);
+				result = AccessPtrSellazaAct7FW(objPtr).SaveRecord(cType, bSaveRecord);
 			}
 			return result;
 		}
@@ -359,7 +359,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).DeleteRecord(cType, new string(szId), bDeleteChildren);
+				result = AccessPtrSellazaAct7FW(objPtr).DeleteRecord(cType, new string(szId), bDeleteChildren);
 			}
 			return result;
 		}
@@ -371,7 +371,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).CompleteRecord(cType, new string(szId), bCompleteChildren, new string(sCode));
+				result = AccessPtrSellazaAct7FW(objPtr).CompleteRecord(cType, new string(szId), bCompleteChildren, new string(sCode));
 			}
 			return result;
 		}
@@ -393,7 +393,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				SystemString_To_TCharArray(AccessViewAndModel(objPtr).GetUserList(bGetLoginName), szRes, iResLen);
+				SystemString_To_TCharArray(AccessPtrSellazaAct7FW(objPtr).GetUserList(bGetLoginName), szRes, iResLen);
 				result = true;
 			}
 			return result;
@@ -410,7 +410,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				SystemString_To_TCharArray(AccessViewAndModel(objPtr).GetUserId(new string(szUserName)), szRes, iResLen);
+				SystemString_To_TCharArray(AccessPtrSellazaAct7FW(objPtr).GetUserId(new string(szUserName)), szRes, iResLen);
 				result = true;
 			}
 			return result;
@@ -530,7 +530,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				SystemString_To_TCharArray(AccessViewAndModel(objPtr).GetGroupList(), szRes, iResLen);
+				SystemString_To_TCharArray(AccessPtrSellazaAct7FW(objPtr).GetGroupList(), szRes, iResLen);
 				result = true;
 			}
 			return result;
@@ -543,7 +543,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetGroups(new string(szRes));
+				result = AccessPtrSellazaAct7FW(objPtr).SetGroups(new string(szRes));
 			}
 			return result;
 		}
@@ -555,7 +555,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetDefaultGroup(new string(szRes));
+				result = AccessPtrSellazaAct7FW(objPtr).SetDefaultGroup(new string(szRes));
 			}
 			return result;
 		}
@@ -599,7 +599,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetFlag(cType, new string(szFlag), bValue);
+				result = AccessPtrSellazaAct7FW(objPtr).SetFlag(cType, new string(szFlag), bValue);
 			}
 			return result;
 		}
@@ -615,7 +615,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null && iCount != null)
 			{
-				*iCount = AccessViewAndModel(objPtr).GetCount(cType);
+				*iCount = AccessPtrSellazaAct7FW(objPtr).GetCount(cType);
 				result = true;
 			}
 			return result;
@@ -628,7 +628,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				AccessViewAndModel(objPtr).FixMemory();
+				AccessPtrSellazaAct7FW(objPtr).FixMemory();
 				result = true;
 			}
 			return result;
@@ -650,7 +650,7 @@ namespace TalsaRa {
 			{
 				if (iCount != null)
 				{
-					*iCount = AccessViewAndModel(objPtr).GetGroupCount(cType);
+					*iCount = AccessPtrSellazaAct7FW(objPtr).GetGroupCount(cType);
 				}
 				result = true;
 			}
@@ -666,7 +666,7 @@ namespace TalsaRa {
 			{
 				if (iGroup != null)
 				{
-					*iGroup = AccessViewAndModel(objPtr).GetCurrentGroupIndex(cType);
+					*iGroup = AccessPtrSellazaAct7FW(objPtr).GetCurrentGroupIndex(cType);
 				}
 				result = true;
 			}
@@ -680,7 +680,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				AccessViewAndModel(objPtr).SetCurrentGroupIndex(cType, iGroup);
+				AccessPtrSellazaAct7FW(objPtr).SetCurrentGroupIndex(cType, iGroup);
 				result = true;
 			}
 			return result;
@@ -693,7 +693,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetAttachment(cType, new string(szFileName), new string(szDisplayName));
+				result = AccessPtrSellazaAct7FW(objPtr).SetAttachment(cType, new string(szFileName), new string(szDisplayName));
 			}
 			return result;
 		}
@@ -705,7 +705,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				string preferenceAsString = AccessViewAndModel(objPtr).GetPreferenceAsString(iSectionType, new string(szPreferenceName));
+				string preferenceAsString = AccessPtrSellazaAct7FW(objPtr).GetPreferenceAsString(iSectionType, new string(szPreferenceName));
 				if (preferenceAsString != null)
 				{
 					SystemString_To_TCharArray(preferenceAsString, szRes, iResLen);
@@ -726,7 +726,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				int preferenceAsInt = AccessViewAndModel(objPtr).GetPreferenceAsInt(iSectionType, new string(szPreferenceName));
+				int preferenceAsInt = AccessPtrSellazaAct7FW(objPtr).GetPreferenceAsInt(iSectionType, new string(szPreferenceName));
 				if (iValue != null)
 				{
 					*iValue = preferenceAsInt;
@@ -743,7 +743,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				bool preferenceAsBool = AccessViewAndModel(objPtr).GetPreferenceAsBool(iSectionType, new string(szPreferenceName));
+				bool preferenceAsBool = AccessPtrSellazaAct7FW(objPtr).GetPreferenceAsBool(iSectionType, new string(szPreferenceName));
 				if (bValue != null)
 				{
 					*(bool*)bValue = preferenceAsBool;
@@ -760,7 +760,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetPreference(iSectionType, new string(szPreferenceName), new string(szValue));
+				result = AccessPtrSellazaAct7FW(objPtr).SetPreference(iSectionType, new string(szPreferenceName), new string(szValue));
 			}
 			return result;
 		}
@@ -772,7 +772,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetPreference(iSectionType, new string(szPreferenceName), iValue);
+				result = AccessPtrSellazaAct7FW(objPtr).SetPreference(iSectionType, new string(szPreferenceName), iValue);
 			}
 			return result;
 		}
@@ -784,7 +784,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).SetPreference(iSectionType, new string(szPreferenceName), bValue);
+				result = AccessPtrSellazaAct7FW(objPtr).SetPreference(iSectionType, new string(szPreferenceName), bValue);
 			}
 			return result;
 		}
@@ -796,7 +796,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				string activityTypes = AccessViewAndModel(objPtr).GetActivityTypes();
+				string activityTypes = AccessPtrSellazaAct7FW(objPtr).GetActivityTypes();
 				if (activityTypes != null)
 				{
 					SystemString_To_TCharArray(activityTypes, szRes, iResLen);
@@ -817,7 +817,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				int opportunityStageCount = AccessViewAndModel(objPtr).GetOpportunityStageCount();
+				int opportunityStageCount = AccessPtrSellazaAct7FW(objPtr).GetOpportunityStageCount();
 				if (piCount != null)
 				{
 					*piCount = opportunityStageCount;
@@ -870,7 +870,7 @@ namespace TalsaRa {
 				sMessage2 = null;
 				sMessage3 = null;
 				sMessage4 = null;
-				result2 = (AccessViewAndModel(objPtr).GetOpportunityStage(iIndex, ref sMessage, ref sMessage2, ref sMessage3, piNumber, piProbability, ref sMessage4) == result);
+				result2 = (AccessPtrSellazaAct7FW(objPtr).GetOpportunityStage(iIndex, ref sMessage, ref sMessage2, ref sMessage3, piNumber, piProbability, ref sMessage4) == result);
 				SystemString_To_TCharArray(sMessage, szID, iBufferSize);
 				SystemString_To_TCharArray(sMessage2, szName, iBufferSize);
 				SystemString_To_TCharArray(sMessage3, szDescription, iBufferSize);
@@ -886,7 +886,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				int opportunityProcessCount = AccessViewAndModel(objPtr).GetOpportunityProcessCount();
+				int opportunityProcessCount = AccessPtrSellazaAct7FW(objPtr).GetOpportunityProcessCount();
 				if (piCount != null)
 				{
 					*piCount = opportunityProcessCount;
@@ -923,7 +923,7 @@ namespace TalsaRa {
 			{
 				sMessage = null;
 				sMessage2 = null;
-				result2 = (AccessViewAndModel(objPtr).GetOpportunityProcess(iIndex, ref sMessage, ref sMessage2, piStatus) == result);
+				result2 = (AccessPtrSellazaAct7FW(objPtr).GetOpportunityProcess(iIndex, ref sMessage, ref sMessage2, piStatus) == result);
 				string text = ", ";
 				SellazaLogWrite("GetOpportunityProcess(" + iIndex + ") " + sMessage2 + text + sMessage2 + text + text + sMessage);
 				SystemString_To_TCharArray(sMessage, szID, iBufferSize);
@@ -1127,7 +1127,7 @@ namespace TalsaRa {
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
 				int iHandle = 0;
-				result = AccessViewAndModel(objPtr).StartTableQuery(new string(szTable), new string(szFieldList), new string(szFilter), ref iHandle);
+				result = AccessPtrSellazaAct7FW(objPtr).StartTableQuery(new string(szTable), new string(szFieldList), new string(szFilter), ref iHandle);
 				if (piHandle != null)
 				{
 					*piHandle = iHandle;
@@ -1143,7 +1143,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).NextTableRecord(iHandle);
+				result = AccessPtrSellazaAct7FW(objPtr).NextTableRecord(iHandle);
 			}
 			return result;
 		}
@@ -1156,7 +1156,7 @@ namespace TalsaRa {
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
 				int num = 0;
-				result = AccessViewAndModel(objPtr).GetTableRecordFieldCount(iHandle, ref num);
+				result = AccessPtrSellazaAct7FW(objPtr).GetTableRecordFieldCount(iHandle, ref num);
 				if (piColumnCount != null)
 				{
 					*piColumnCount = num;
@@ -1173,7 +1173,7 @@ namespace TalsaRa {
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
 				string fieldData = null;
-				result = AccessViewAndModel(objPtr).GetTableRecordFieldName(iHandle, iColumn, ref fieldData);
+				result = AccessPtrSellazaAct7FW(objPtr).GetTableRecordFieldName(iHandle, iColumn, ref fieldData);
 				if (szFieldName != null)
 				{
 					SystemString_To_TCharArray(fieldData, szFieldName, iResLen);
@@ -1190,7 +1190,7 @@ namespace TalsaRa {
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
 				string fieldData = null;
-				result = AccessViewAndModel(objPtr).GetTableRecordValue(iHandle, iColumn, ref fieldData);
+				result = AccessPtrSellazaAct7FW(objPtr).GetTableRecordValue(iHandle, iColumn, ref fieldData);
 				if (szFieldValue != null)
 				{
 					SystemString_To_TCharArray(fieldData, szFieldValue, iResLen);
@@ -1206,7 +1206,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessViewAndModel(objPtr).FreeTableQuery(iHandle);
+				result = AccessPtrSellazaAct7FW(objPtr).FreeTableQuery(iHandle);
 			}
 			return result;
 		}
@@ -1218,7 +1218,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				int pos = AccessViewAndModel(objPtr).GetPos(cType);
+				int pos = AccessPtrSellazaAct7FW(objPtr).GetPos(cType);
 				if (piPosition != null)
 				{
 					*piPosition = pos;
@@ -1251,12 +1251,6 @@ namespace TalsaRa {
 
 		[SecuritySafeCritical]
 		internal unsafe static SellazaAct7FW AccessPtrSellazaAct7FW(SellazaAct7APIWrapper* __this)
-		{
-			return (SellazaAct7FW)((GCHandle)new IntPtr(*(int*)((nint)__this + 4))).Target;
-		}
-
-		[SecuritySafeCritical]
-		internal unsafe static SellazaAct7FW AccessViewAndModel(SellazaAct7APIWrapper* __this)
 		{
 			return (SellazaAct7FW)((GCHandle)new IntPtr(*(int*)((nint)__this + 4))).Target;
 		}
