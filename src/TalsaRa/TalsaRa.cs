@@ -137,7 +137,7 @@ namespace TalsaRa {
 			bool result = false;
 			if (szRes != null && iResLen > 0)
 			{
-				*(short*)szRes = 0;
+				*szRes = '\0';
 			}
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
@@ -185,7 +185,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				*(bool*)bRes = AccessPtrSellazaAct7FW(objPtr).GetFieldAsBool(cType, new string(szName));
+				*bRes = AccessPtrSellazaAct7FW(objPtr).GetFieldAsBool(cType, new string(szName));
 				result = true;
 			}
 			return result;
@@ -214,17 +214,17 @@ namespace TalsaRa {
 				SellazaAct7FW sellazaAct7FW = AccessPtrSellazaAct7FW(objPtr);
 				if (cbRes != null && piSize != null && *piSize > 0)
 				{
-					*(sbyte*)cbRes = 0;
+					*cbRes = 0;
 					byte[] fieldAsBinary = sellazaAct7FW.GetFieldAsBinary(cType, new string(szName));
 					if (fieldAsBinary != null)
 					{
-						int num = fieldAsBinary.Length;
-						int num2 = (*piSize < num) ? *piSize : num;
-						for (int i = 0; i < num2; i++)
+						int iLength = fieldAsBinary.Length;
+						int iCopy = (*piSize < iLength) ? *piSize : iLength;
+						for (int i = 0; i < iCopy; i++)
 						{
-							*(byte*)((nint)cbRes + i) = fieldAsBinary[i];
+							cbRes[i] = fieldAsBinary[i];
 						}
-						*piSize = num;
+						*piSize = iLength;
 					}
 					else
 					{
@@ -330,12 +330,12 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				byte[] array = new byte[iSize];
+				byte[] pabValue = new byte[iSize];
 				for (int i = 0; i < iSize; i++)
 				{
-					array[i] = *(byte*)((nint)pBinary + i);
+					pabValue[i] = pBinary[i];
 				}
-				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), array);
+				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), pabValue);
 			}
 			return result;
 		}
@@ -388,7 +388,7 @@ namespace TalsaRa {
 			bool result = false;
 			if (szRes != null && iResLen > 0)
 			{
-				*(short*)szRes = 0;
+				*szRes = '\0';
 			}
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
@@ -405,7 +405,7 @@ namespace TalsaRa {
 			bool result = false;
 			if (szRes != null && iResLen > 0)
 			{
-				*(short*)szRes = 0;
+				*szRes = '\0';
 			}
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
@@ -423,37 +423,37 @@ namespace TalsaRa {
 			{
 				DeleteArray(g_tcLogPath);
 			}
-			char* ptr = szPath;
-			if (*(short*)szPath != 0)
+			char* szEnd = szPath;
+			if (*szPath != '\0')
 			{
 				do
 				{
-					ptr = (char*)((nint)ptr + 2);
+					szEnd++;
 				}
-				while (*(short*)ptr != 0);
+				while (*szEnd != '\0');
 			}
-			uint num = (uint)(int)(((nint)ptr - (nint)szPath >> 1) + 1);
-			uint num2;
-			if (num <= int.MaxValue)
+			uint uLength = (uint)(szEnd - szPath + 1);
+			uint uBytes;
+			if (uLength <= int.MaxValue)
 			{
-				num2 = num << 1;
+				uBytes = uLength << 1;
 			}
 			else
 			{
-				num2 = uint.MaxValue;
+				uBytes = uint.MaxValue;
 			}
-			g_tcLogPath = (char*)NewArray(num2);
-			char* ptr2 = szPath;
-			char* ptr3 = g_tcLogPath;
-			short num3;
+			g_tcLogPath = (char*)NewArray(uBytes);
+			char* szFrom = szPath;
+			char* szTo = g_tcLogPath;
+			char cChar;
 			do
 			{
-				num3 = *(short*)ptr2;
-				*(short*)ptr3 = num3;
-				ptr2 = (char*)((nint)ptr2 + 2);
-				ptr3 = (char*)((nint)ptr3 + 2);
+				cChar = *szFrom;
+				*szTo = cChar;
+				szFrom++;
+				szTo++;
 			}
-			while (num3 != 0);
+			while (cChar != '\0');
 			SellazaLogWrite("Logging Enabled");
 			return true;
 		}
@@ -467,7 +467,7 @@ namespace TalsaRa {
 			}
 			if (szResult != null && iLength != 0)
 			{
-				*(short*)szResult = 0;
+				*szResult = '\0';
 				if (iExceptionType != null)
 				{
 					*iExceptionType = g_iExceptionType;
@@ -485,37 +485,37 @@ namespace TalsaRa {
 			{
 				DeleteArray(g_tcErrorLogPath);
 			}
-			char* ptr = szPath;
-			if (*(short*)szPath != 0)
+			char* szEnd = szPath;
+			if (*szPath != '\0')
 			{
 				do
 				{
-					ptr = (char*)((nint)ptr + 2);
+					szEnd++;
 				}
-				while (*(short*)ptr != 0);
+				while (*szEnd != '\0');
 			}
-			uint num = (uint)(int)(((nint)ptr - (nint)szPath >> 1) + 1);
-			uint num2;
-			if (num <= int.MaxValue)
+			uint uLength = (uint)(szEnd - szPath + 1);
+			uint uBytes;
+			if (uLength <= int.MaxValue)
 			{
-				num2 = num << 1;
+				uBytes = uLength << 1;
 			}
 			else
 			{
-				num2 = uint.MaxValue;
+				uBytes = uint.MaxValue;
 			}
-			g_tcErrorLogPath = (char*)NewArray(num2);
-			char* ptr2 = szPath;
-			char* ptr3 = g_tcErrorLogPath;
-			short num3;
+			g_tcErrorLogPath = (char*)NewArray(uBytes);
+			char* szFrom = szPath;
+			char* szTo = g_tcErrorLogPath;
+			char cChar;
 			do
 			{
-				num3 = *(short*)ptr2;
-				*(short*)ptr3 = num3;
-				ptr2 = (char*)((nint)ptr2 + 2);
-				ptr3 = (char*)((nint)ptr3 + 2);
+				cChar = *szFrom;
+				*szTo = cChar;
+				szFrom++;
+				szTo++;
 			}
-			while (num3 != 0);
+			while (cChar != '\0');
 			return true;
 		}
 
@@ -525,7 +525,7 @@ namespace TalsaRa {
 			bool result = false;
 			if (szRes != null && iResLen > 0)
 			{
-				*(short*)szRes = 0;
+				*szRes = '\0';
 			}
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
@@ -713,7 +713,7 @@ namespace TalsaRa {
 				}
 				else if (szRes != null && iResLen > 0)
 				{
-					*(short*)szRes = 0;
+					*szRes = '\0';
 				}
 			}
 			return result;
@@ -746,7 +746,7 @@ namespace TalsaRa {
 				bool preferenceAsBool = AccessPtrSellazaAct7FW(objPtr).GetPreferenceAsBool(iSectionType, new string(szPreferenceName));
 				if (bValue != null)
 				{
-					*(bool*)bValue = preferenceAsBool;
+					*bValue = preferenceAsBool;
 					result = true;
 				}
 			}
@@ -804,7 +804,7 @@ namespace TalsaRa {
 				}
 				else if (szRes != null && iResLen > 0)
 				{
-					*(short*)szRes = 0;
+					*szRes = '\0';
 				}
 			}
 			return result;
@@ -840,19 +840,19 @@ namespace TalsaRa {
 			{
 				if (szID != null)
 				{
-					*(short*)szID = 0;
+					*szID = '\0';
 				}
 				if (szName != null)
 				{
-					*(short*)szName = 0;
+					*szName = '\0';
 				}
 				if (szDescription != null)
 				{
-					*(short*)szDescription = 0;
+					*szDescription = '\0';
 				}
 				if (szProcessID != null)
 				{
-					*(short*)szProcessID = 0;
+					*szProcessID = '\0';
 				}
 				if (piNumber != null)
 				{
@@ -907,11 +907,11 @@ namespace TalsaRa {
 			{
 				if (szID != null)
 				{
-					*(short*)szID = 0;
+					*szID = '\0';
 				}
 				if (szName != null)
 				{
-					*(short*)szName = 0;
+					*szName = '\0';
 				}
 				if (piStatus != null)
 				{
@@ -938,33 +938,33 @@ namespace TalsaRa {
 			{
 				if (szDest != null && iDestLength > 0)
 				{
-					*(short*)szDest = 0;
+					*szDest = '\0';
 				}
 				return;
 			}
 			if (szDest != null && iDestLength > 0)
 			{
-				*(short*)szDest = 0;
+				*szDest = '\0';
 			}
 			if (pSource == null || szDest == null || iDestLength <= 0)
 			{
 				return;
 			}
-			int num = pSource.Length;
-			int num2 = 0;
-			if (num2 < iDestLength - 1)
+			int iLength = pSource.Length;
+			int iChar = 0;
+			if (iChar < iDestLength - 1)
 			{
-				while (num2 < num)
+				while (iChar < iLength)
 				{
-					*(char*)((nint)szDest + num2 * 2) = pSource[num2];
-					num2++;
-					if (num2 >= iDestLength - 1)
+					szDest[iChar] = pSource[iChar];
+					iChar++;
+					if (iChar >= iDestLength - 1)
 					{
 						break;
 					}
 				}
 			}
-			*(short*)((nint)szDest + num2 * 2) = 0;
+			szDest[iChar] = '\0';
 		}
 
 		internal unsafe static void SellazaErrorLogWrite(string csLogLine, Exception? e = null)
@@ -1005,7 +1005,7 @@ namespace TalsaRa {
 			{
 				g_iExceptionType = 1;
 			}
-			if (g_tcErrorLogPath != null && *(ushort*)g_tcErrorLogPath != 0)
+			if (g_tcErrorLogPath != null && *g_tcErrorLogPath != '\0')
 			{
 				if (text != null)
 				{
