@@ -1075,15 +1075,15 @@ namespace TalsaRa {
 		{
 			return cType switch
 			{
-				65 => 67, 
-				67 => 89, 
-				68 => 65, 
-				71 => 71, 
-				72 => 72, 
-				78 => 78, 
-				79 => 79,
-				84 => 65, 
-				_ => cType, 
+				(sbyte)'A' => (sbyte)'C',
+				(sbyte)'C' => (sbyte)'Y',
+				(sbyte)'D' => (sbyte)'A',
+				(sbyte)'G' => (sbyte)'G',
+				(sbyte)'H' => (sbyte)'H',
+				(sbyte)'N' => (sbyte)'N',
+				(sbyte)'O' => (sbyte)'O',
+				(sbyte)'T' => (sbyte)'A',
+				_ => cType,
 			};
 		}
 
