@@ -280,8 +280,7 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				DateTime value = default(DateTime);
-				value = DateTime.FromOADate(dValue);
+				DateTime value = DateTime.FromOADate(dValue);
 				result = AccessPtrSellazaAct7FW(objPtr).SetField(cType, new string(szFieldName), value);
 			}
 			return result;
@@ -830,8 +829,7 @@ namespace TalsaRa {
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal unsafe static bool GetOpportunityStage(int iIndex, char* szID, char* szName, char* szDescription, int* piNumber, int* piProbability, char* szProcessID, int iBufferSize)
 		{
-			bool result = true;
-			bool result2 = false;
+			bool result = false;
 			string sMessage = null;
 			string sMessage2 = null;
 			string sMessage3 = null;
@@ -866,17 +864,13 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				sMessage = null;
-				sMessage2 = null;
-				sMessage3 = null;
-				sMessage4 = null;
-				result2 = (AccessPtrSellazaAct7FW(objPtr).GetOpportunityStage(iIndex, ref sMessage, ref sMessage2, ref sMessage3, piNumber, piProbability, ref sMessage4) == result);
+				result = AccessPtrSellazaAct7FW(objPtr).GetOpportunityStage(iIndex, ref sMessage, ref sMessage2, ref sMessage3, piNumber, piProbability, ref sMessage4);
 				SystemString_To_TCharArray(sMessage, szID, iBufferSize);
 				SystemString_To_TCharArray(sMessage2, szName, iBufferSize);
 				SystemString_To_TCharArray(sMessage3, szDescription, iBufferSize);
 				SystemString_To_TCharArray(sMessage4, szProcessID, iBufferSize);
 			}
-			return result2;
+			return result;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -899,8 +893,7 @@ namespace TalsaRa {
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal unsafe static bool GetOpportunityProcess(int iIndex, char* szID, char* szName, int* piStatus, int iBufferSize)
 		{
-			bool result = true;
-			bool result2 = false;
+			bool result = false;
 			string sMessage = null;
 			string sMessage2 = null;
 			if (iBufferSize > 0)
@@ -921,15 +914,12 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				sMessage = null;
-				sMessage2 = null;
-				result2 = (AccessPtrSellazaAct7FW(objPtr).GetOpportunityProcess(iIndex, ref sMessage, ref sMessage2, piStatus) == result);
-				string text = ", ";
-				SellazaLogWrite("GetOpportunityProcess(" + iIndex + ") " + sMessage2 + text + sMessage2 + text + text + sMessage);
+				result = AccessPtrSellazaAct7FW(objPtr).GetOpportunityProcess(iIndex, ref sMessage, ref sMessage2, piStatus);
+				SellazaLogWrite("GetOpportunityProcess(" + iIndex + ") " + sMessage2 + ", " + sMessage2 + ", " + ", " + sMessage);
 				SystemString_To_TCharArray(sMessage, szID, iBufferSize);
 				SystemString_To_TCharArray(sMessage2, szName, iBufferSize);
 			}
-			return result2;
+			return result;
 		}
 
 		internal unsafe static void SystemString_To_TCharArray(string? pSource, char* szDest, int iDestLength)
@@ -1017,12 +1007,11 @@ namespace TalsaRa {
 
 		internal unsafe static string? StripRtfOrHtml(string sData)
 		{
-			bool flag = true;
 			if (sData == null)
 			{
 				return sData;
 			}
-			if (sData.StartsWith("{\\rtf") == flag)
+			if (sData.StartsWith("{\\rtf"))
 			{
 				return StripRtf(sData);
 			}
@@ -1035,7 +1024,7 @@ namespace TalsaRa {
 			}
 			if (sData.IndexOf("<html", StringComparison.InvariantCultureIgnoreCase) >= 0)
 			{
-				if (g_bUseStripHtml2 == flag)
+				if (g_bUseStripHtml2)
 				{
 					return StripHtml2(sData, 0);
 				}
@@ -1089,8 +1078,7 @@ namespace TalsaRa {
 
 		internal static void InitializeAssemblyResolver()
 		{
-			bool flag = true;
-			if (g_bInitializedAssemblyResolver != flag)
+			if (!g_bInitializedAssemblyResolver)
 			{
 				SellazaLogWrite("InitializeAssemblyResolver()");
 				AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
