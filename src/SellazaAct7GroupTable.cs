@@ -139,7 +139,7 @@ internal partial class SellazaAct7GroupTable : SellazaAct7Table {
 		else if (sName.Equals("BUSINESS_POSTALCODE")) {
 			sDisplayName = "BusinessZIPCode";
 		}
-		return Module1.FixDisplayNameCapitlization(sDisplayName);
+		return Module1.FixDisplayNameCapitalization(sDisplayName);
 	}
 
 	protected string GetGroupContacts() {

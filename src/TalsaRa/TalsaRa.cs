@@ -830,10 +830,10 @@ namespace TalsaRa {
 		internal unsafe static bool GetOpportunityStage(int iIndex, char* szID, char* szName, char* szDescription, int* piNumber, int* piProbability, char* szProcessID, int iBufferSize)
 		{
 			bool result = false;
-			string sMessage = null;
-			string sMessage2 = null;
-			string sMessage3 = null;
-			string sMessage4 = null;
+			string sID = null;
+			string sName = null;
+			string sDescription = null;
+			string sProcessID = null;
 			if (iBufferSize > 0)
 			{
 				if (szID != null)
@@ -864,11 +864,11 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessPtrSellazaAct7FW(objPtr).GetOpportunityStage(iIndex, ref sMessage, ref sMessage2, ref sMessage3, piNumber, piProbability, ref sMessage4);
-				SystemString_To_TCharArray(sMessage, szID, iBufferSize);
-				SystemString_To_TCharArray(sMessage2, szName, iBufferSize);
-				SystemString_To_TCharArray(sMessage3, szDescription, iBufferSize);
-				SystemString_To_TCharArray(sMessage4, szProcessID, iBufferSize);
+				result = AccessPtrSellazaAct7FW(objPtr).GetOpportunityStage(iIndex, ref sID, ref sName, ref sDescription, piNumber, piProbability, ref sProcessID);
+				SystemString_To_TCharArray(sID, szID, iBufferSize);
+				SystemString_To_TCharArray(sName, szName, iBufferSize);
+				SystemString_To_TCharArray(sDescription, szDescription, iBufferSize);
+				SystemString_To_TCharArray(sProcessID, szProcessID, iBufferSize);
 			}
 			return result;
 		}
@@ -894,8 +894,8 @@ namespace TalsaRa {
 		internal unsafe static bool GetOpportunityProcess(int iIndex, char* szID, char* szName, int* piStatus, int iBufferSize)
 		{
 			bool result = false;
-			string sMessage = null;
-			string sMessage2 = null;
+			string sID = null;
+			string sName = null;
 			if (iBufferSize > 0)
 			{
 				if (szID != null)
@@ -914,10 +914,10 @@ namespace TalsaRa {
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)
 			{
-				result = AccessPtrSellazaAct7FW(objPtr).GetOpportunityProcess(iIndex, ref sMessage, ref sMessage2, piStatus);
-				SellazaLogWrite("GetOpportunityProcess(" + iIndex + ") " + sMessage2 + ", " + sMessage2 + ", " + ", " + sMessage);
-				SystemString_To_TCharArray(sMessage, szID, iBufferSize);
-				SystemString_To_TCharArray(sMessage2, szName, iBufferSize);
+				result = AccessPtrSellazaAct7FW(objPtr).GetOpportunityProcess(iIndex, ref sID, ref sName, piStatus);
+				SellazaLogWrite("GetOpportunityProcess(" + iIndex + ") " + sName + ", " + sName + ", " + ", " + sID);
+				SystemString_To_TCharArray(sID, szID, iBufferSize);
+				SystemString_To_TCharArray(sName, szName, iBufferSize);
 			}
 			return result;
 		}
@@ -1251,7 +1251,7 @@ namespace TalsaRa {
 			*(int*)((nint)__this + 4) = 0;
 		}
 
-		internal static string? FixDisplayNameCapitlization(string sDisplayName)
+		internal static string? FixDisplayNameCapitalization(string sDisplayName)
 		{
 			if (sDisplayName.Equals(sDisplayName.ToUpper()))
 			{
