@@ -3,7 +3,7 @@ using TalsaRa;
 using Xunit;
 
 public unsafe class GroupOpportunityTests : ActSession {
-	const sbyte A = 65, G = 71, O = 79;
+	const sbyte A = (sbyte)'A', G = (sbyte)'G', O = (sbyte)'O';
 	static bool Dbl(string s, double f) => Module1.SetDoubleField(O, S(s), f);
 	static double D(string sName) { double d = -1; Assert.True(Module1.GetFieldAsDouble(O, S(sName), &d)); return d; }
 	static int I(char cType, string sName) { int i = -1; Assert.True(Module1.GetFieldAsInt((sbyte)cType, S(sName), &i)); return i; }

@@ -44,7 +44,7 @@ namespace TalsaRa {
 			bool result = false;
 			if (ObjAct7APIWrapper == null)
 			{
-				ObjAct7APIWrapper = CreateObjAct7APIWrapper((SellazaAct7APIWrapper*)@new(8u));
+				ObjAct7APIWrapper = CreateObjAct7APIWrapper((SellazaAct7APIWrapper*)@new((uint)sizeof(SellazaAct7APIWrapper)));
 			}
 			SellazaAct7APIWrapper* objPtr = ObjAct7APIWrapper;
 			if (objPtr != null && AccessPtrSellazaAct7FW(objPtr) != null)

@@ -565,7 +565,7 @@ namespace TalsaRa {
 			bool result = false;
 			if (ObjAct7APIWrapper == null)
 			{
-				SellazaAct7APIWrapper* ptr = (SellazaAct7APIWrapper*)@new(8u);
+				SellazaAct7APIWrapper* ptr = (SellazaAct7APIWrapper*)@new((uint)sizeof(SellazaAct7APIWrapper));
 				bool flag = false;
 				SellazaAct7APIWrapper* objAct7APIWrapper;
 				try
