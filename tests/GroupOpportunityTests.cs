@@ -28,6 +28,9 @@ public unsafe class GroupOpportunityTests : ActSession {
 		Thread.Sleep(5);
 		Assert.True(Module1.MoveToRecord(A, S(a1)) && Module1.EditRecord(A) && Module1.SaveRecord(A, true));
 		Assert.Equal(a1 + "\t" + a2, Field('G', "CONTACTS"));
+		// An all-caps name that ends with an underscore keeps its field.
+		Assert.True(Set('G', "REGION_", "North"));
+		Assert.Equal("North", Field('G', "REGION_"));
 
 		// Stepped through in the order the IDs were given.
 		Assert.True(Module1.SetGroups(S(g2 + "\t" + g1)));

@@ -1253,7 +1253,7 @@ namespace TalsaRa {
 
 		internal static string? FixDisplayNameCapitalization(string sDisplayName)
 		{
-			if (sDisplayName.Equals(sDisplayName.ToUpper()))
+			if (sDisplayName.Length > 0 && sDisplayName.Equals(sDisplayName.ToUpper()))
 			{
 				sDisplayName = sDisplayName.ToLower();
 				sDisplayName = sDisplayName.Substring(0, 1).ToUpper() + sDisplayName.Substring(1);
@@ -1263,7 +1263,7 @@ namespace TalsaRa {
 				do
 				{
 					num = sDisplayName.IndexOf('_', num);
-					if (num < 0)
+					if (num < 0 || num + 1 >= sDisplayName.Length)
 					{
 						break;
 					}
